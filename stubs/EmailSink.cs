@@ -20,7 +20,7 @@ namespace Serilog.Sinks.Email
         public string FromEmail { get; set; }
         public string ToEmail { get; set; }
         public string MailServer { get; set; }
-        public int Port { get; set; } = 25;
+        public int Port { get; set; }
         public string EmailSubject { get; set; }
         public ICredentialsByHost NetworkCredentials { get; set; }
     }
