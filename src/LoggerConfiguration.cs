@@ -117,6 +117,10 @@ namespace RENBETIX.Utilities.Log
             if (flag == false)
                 throw new ConfigurationErrorsException("NombreAplicacion not defined");
             
+            // The previous process-wide logger is disposed before any sink is built, as a sink
+            // opens its file when it is added.
+            Serilog.Log.CloseAndFlush();
+
             // Root level is Verbose so each sink's own restrictedToMinimumLevel is the only
             // filter; raising it would hide events from every sink.
             var crear = new Serilog.LoggerConfiguration()
@@ -139,7 +143,7 @@ namespace RENBETIX.Utilities.Log
             if (flag == false)
                 AddFileLogger(crear);
 
-            // Overwrites the process-wide Serilog logger; the previous one is not disposed.
+            // Replaces the process-wide Serilog logger, disposed above.
             Serilog.Log.Logger = crear.CreateLogger();
                   
             return new SerilogLogger();

@@ -44,6 +44,16 @@ namespace RENBETIX.Utilities.Log.Tests
         }
 
         [Fact]
+        public void CreateLogger_por_segunda_vez_libera_el_fichero_del_anterior()
+        {
+            string primera = Path.Combine(this.carpeta, "primera.log");
+            new LoggerConfiguration("App").WriteToFile(primera).CreateLogger().Information("primero");
+            new LoggerConfiguration("App").WriteToFile(Path.Combine(this.carpeta, "segunda.log")).CreateLogger();
+
+            using (new FileStream(primera, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
+        }
+
+        [Fact]
         public void WriteToFile_sin_ruta_usa_la_ruta_fechada_con_el_nombre_valido()
         {
             string esperada = $@"c:\Temp\MI_APP_LOG\LOG_{DateTime.Today:dd_MM_yyyy}.log";
