@@ -110,11 +110,9 @@ namespace RENBETIX.Utilities.Log
         /// <returns></returns>
         public ILogger CreateLogger()
         {
-            bool flag;
-            flag = !string.IsNullOrEmpty(nombreAplicacion);
             // Checked before any sink is built, so a nameless logger never replaces the global
             // one.
-            if (flag == false)
+            if (string.IsNullOrEmpty(nombreAplicacion))
                 throw new ConfigurationErrorsException("NombreAplicacion not defined");
             
             // The previous process-wide logger is disposed before any sink is built, as a sink
@@ -129,18 +127,15 @@ namespace RENBETIX.Utilities.Log
                                    .MinimumLevel.Verbose();
 
             //si tengo la configuracion de Oracle
-            flag = database == null;
-            if (flag == false)
+            if (database != null)
                 AddOracleLogger(crear);
        
             //si tengo la coonfiguracion de Email
-            flag = emailConfig == null;
-            if (flag == false)
+            if (emailConfig != null)
                 AddEmailLogger(crear);
 
             //si tengo la configuracion de Fichero
-            flag = fileConfig == null;
-            if (flag == false)
+            if (fileConfig != null)
                 AddFileLogger(crear);
 
             // Replaces the process-wide Serilog logger, disposed above.
