@@ -221,18 +221,18 @@ namespace RENBETIX.Utilities.Log
         {
             // Validar runs even when Oracle is disabled; it returns false then and throws only if
             // enabled and incomplete.
-            var pwtoa = new WriteToOracleAppSettings();
-            pwtoa.Validar();
+            var oracleSettings = new WriteToOracleAppSettings();
+            oracleSettings.Validar();
 
             // Oracle defaults to Information when no level is configured.
             var minimoNivel = LogEventLevel.Information;
-            if (pwtoa.MinimunLevel.HasValue)
-                minimoNivel = pwtoa.MinimunLevel.Value;
+            if (oracleSettings.MinimunLevel.HasValue)
+                minimoNivel = oracleSettings.MinimunLevel.Value;
 
             // Driver is parsed only here, after Validar confirmed the key is non-empty; an unknown
             // name still makes Enum.Parse throw.
-            if (pwtoa.Habilitado())
-                this.WriteToOracle(pwtoa.ConnectionString, pwtoa.TableName, pwtoa.Driver, minimoNivel);
+            if (oracleSettings.Habilitado())
+                this.WriteToOracle(oracleSettings.ConnectionString, oracleSettings.TableName, oracleSettings.Driver, minimoNivel);
         }
 
         /// <summary>
@@ -240,10 +240,10 @@ namespace RENBETIX.Utilities.Log
         /// </summary>
         private void ConfigurarEmailAppSetting() 
         {
-            var pwtea = new WriteToEmailAppSettings();
-            pwtea.Validar();
+            var emailSettings = new WriteToEmailAppSettings();
+            emailSettings.Validar();
 
-            if (pwtea.Habilitado())
+            if (emailSettings.Habilitado())
             {
                 int port = 25;
                 string subject = "";
@@ -252,21 +252,21 @@ namespace RENBETIX.Utilities.Log
                 var minimunLevel = LogEventLevel.Error;
 
                 // A non-numeric port throws FormatException from Convert.ToInt32.
-                if (!string.IsNullOrEmpty(pwtea.Port))
-                    port = Convert.ToInt32(pwtea.Port);
+                if (!string.IsNullOrEmpty(emailSettings.Port))
+                    port = Convert.ToInt32(emailSettings.Port);
 
-                if (!string.IsNullOrEmpty(pwtea.Subject))
-                    subject = pwtea.Subject;
+                if (!string.IsNullOrEmpty(emailSettings.Subject))
+                    subject = emailSettings.Subject;
 
                 // Credentials are built only when a user name is set; a missing password then
                 // becomes null.
-                if (!string.IsNullOrEmpty(pwtea.UserName))
-                    cred = GetCredentials(pwtea);
+                if (!string.IsNullOrEmpty(emailSettings.UserName))
+                    cred = GetCredentials(emailSettings);
 
-                if (pwtea.MinimunLevel.HasValue)
-                    minimunLevel = pwtea.MinimunLevel.Value;
+                if (emailSettings.MinimunLevel.HasValue)
+                    minimunLevel = emailSettings.MinimunLevel.Value;
 
-                this.WriteToEmail(pwtea.From, pwtea.To, pwtea.MailServer, port, subject, cred, minimunLevel);
+                this.WriteToEmail(emailSettings.From, emailSettings.To, emailSettings.MailServer, port, subject, cred, minimunLevel);
             }
         }
 
@@ -276,20 +276,20 @@ namespace RENBETIX.Utilities.Log
         /// </summary>
         private void ConfigurarFileAppSetting()
         {
-            var wtf = new WriteToFileAppSettings();
+            var fileSettings = new WriteToFileAppSettings();
                         
             // No validation for the file sink: enabled with no path falls back to the default path
             // under c:\Temp.
-            if (wtf.Habilitado())
+            if (fileSettings.Habilitado())
             {
                 var minimunLevel = LogEventLevel.Verbose;
-                if (wtf.MinimunLevel.HasValue)
-                    minimunLevel = wtf.MinimunLevel.Value;
+                if (fileSettings.MinimunLevel.HasValue)
+                    minimunLevel = fileSettings.MinimunLevel.Value;
 
-                if (string.IsNullOrEmpty(wtf.Path))
+                if (string.IsNullOrEmpty(fileSettings.Path))
                     this.WriteToFile(minimunLevel: minimunLevel);
                 else
-                    this.WriteToFile(wtf.Path, minimunLevel);
+                    this.WriteToFile(fileSettings.Path, minimunLevel);
             }
         }
 
@@ -349,12 +349,12 @@ namespace RENBETIX.Utilities.Log
         {
             // Invalid file-name characters become '_' so the app name can be a folder name; a null
             // name throws here only via the StringBuilder, and CreateLogger checks the name later.
-            var regexSearch = new StringBuilder(texto);
+            var nombreFichero = new StringBuilder(texto);
 
             foreach (char c in Path.GetInvalidFileNameChars()) 
-                regexSearch.Replace(c, '_');
+                nombreFichero.Replace(c, '_');
             
-            return regexSearch.ToString();
+            return nombreFichero.ToString();
         }
 
         /// <summary>
