@@ -348,7 +348,7 @@ namespace RENBETIX.Utilities.Log
         private string GetNombreFicheroValido(string texto) 
         {
             // Invalid file-name characters become '_' so the app name can be a folder name; a null
-            // name throws here only via the StringBuilder, and CreateLogger checks the name later.
+            // name gives an empty string here, and CreateLogger checks the name later.
             var nombreFichero = new StringBuilder(texto);
 
             foreach (char c in Path.GetInvalidFileNameChars()) 

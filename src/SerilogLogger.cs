@@ -9,8 +9,7 @@ namespace RENBETIX.Utilities.Log
     public class SerilogLogger : ILogger, IDisposable
     {
         /// <summary>
-        /// Never assigned in the shown code, so Dispose does nothing and sinks are not flushed
-        /// through this object.
+        /// Never assigned, so Dispose does nothing and sinks are not flushed through this object.
         /// </summary>
         readonly Action _dispose;
       
